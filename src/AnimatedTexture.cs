@@ -11,9 +11,6 @@ namespace FoxOnTheRun
     {
         public AnimatedTexture(Texture2D[] frames, float duration, int initialOffset = 0)
         {
-            // frames is indexed here before the empty check below, so an empty array fails with an
-            // index error first.
-            CurrentTexture = frames[initialOffset];
             Offset = initialOffset;
             AnimationDuration = duration;
             animationFrames = frames;
@@ -29,6 +26,7 @@ namespace FoxOnTheRun
             }
 
             FrameCount = frames.Length;
+            CurrentTexture = frames[initialOffset];
         }
 
         public Texture2D CurrentTexture { get; private set; }

@@ -13,12 +13,6 @@ namespace FoxOnTheRun
     /// </summary>
     class Highscore : Scene
     {
-        /// <summary>
-        /// Created with the scene object, so a second Init adds the same entities again.
-        /// </summary>
-        Entity background = new Entity();
-        Entity scoreBoard = new Entity();
-
         public SoundEffect mySound;
         public SoundEffectInstance instance;
 
@@ -51,6 +45,7 @@ namespace FoxOnTheRun
 
 
 
+            var background = new Entity();
             background.Transform.Position = new Vector2(0, 0);
             background.Transform.Scale = new Vector2(1606, 1000);
             background.AddComponent(new SpriteComponent
@@ -61,6 +56,7 @@ namespace FoxOnTheRun
             });
 
             // Title and list are placed through text offsets from this point.
+            var scoreBoard = new Entity();
             scoreBoard.Transform.Position = new Vector2(725, 50);
             scoreBoard.AddComponent(new TextComponent
             {

@@ -10,10 +10,6 @@ namespace FoxOnTheRun
     /// </summary>
     class InstructionScene : Scene
     {
-        /// <summary>
-        /// Created with the scene object, so a second Init adds the same entity again.
-        /// </summary>
-        Entity background = new Entity();
         public SoundEffect mySound;
         public SoundEffectInstance instance;
 
@@ -46,6 +42,7 @@ namespace FoxOnTheRun
                 }
             });
 
+            var background = new Entity();
             background.Transform.Position = new Vector2(0, 0);
             background.Transform.Scale = new Vector2(1606, 1000);
             background.AddComponent(new SpriteComponent

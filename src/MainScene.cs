@@ -63,9 +63,9 @@ namespace FoxOnTheRun
         {
             if (!gameOver)
             {
-                // Score is the player's X position divided by 10, truncated; the same divisor as
-                // the on-screen score, e.g. X = 12345 gives 1234.
-                ScoreBoard.WriteScore((int)(player.Transform.Position.X / 10));
+                // Score is the player's X position divided by 10, rounded as the on-screen score
+                // shows it, e.g. X = 12345 gives 1235.
+                ScoreBoard.WriteScore(int.Parse((player.Transform.Position.X / 10).ToString("0")));
             }
 
             gameOver = true;
@@ -195,6 +195,9 @@ namespace FoxOnTheRun
 
             lastObstaclePosX = 0;
             timeSinceLastObstacleReorder = 0;
+            minObstacleDist = 500;
+            maxObstacleDist = 2500;
+            rand = new Random(44);
 
             var manager = new Entity() { Name = "GameManager" };
 
