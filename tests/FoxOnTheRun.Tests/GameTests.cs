@@ -33,20 +33,14 @@ namespace FoxOnTheRun.Tests
             game.Open(SceneType.MenuScene);
             Assert.True(game.OnGame(() => ((MenuScene)GameFixture.Scene).instance is { IsLooped: true, State: SoundState.Playing }));
 
-            game.Click(game.WithText("Anleitung"));
-            Assert.True(In<InstructionScene>());
-            game.Key("Escape");
-            Assert.True(In<MenuScene>());
-
-            game.Click(game.WithText("Credits"));
-            Assert.True(In<CreditScene>());
-            game.Key("Escape");
-            Assert.True(In<MenuScene>());
-
-            game.Click(game.WithText("Highscore"));
-            Assert.True(In<Highscore>());
-            game.Key("Escape");
-            Assert.True(In<MenuScene>());
+            foreach (var (button, screen) in new[] { ("Anleitung", typeof(InstructionScene)),
+                         ("Credits", typeof(CreditScene)), ("Highscore", typeof(Highscore)) })
+            {
+                game.Click(game.WithText(button));
+                Assert.True(game.Until(() => GameFixture.Scene.GetType() == screen), button);
+                game.Key("Escape");
+                Assert.True(In<MenuScene>(), button);
+            }
 
             game.Click(game.WithText("Start Game"));
             Assert.True(In<MainScene>());
