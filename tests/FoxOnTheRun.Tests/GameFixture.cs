@@ -99,6 +99,18 @@ namespace FoxOnTheRun.Tests
         public static Entity[] Obstacles => Scene.GetAllEntities()
             .Where(e => e is SimpleObstacle || e is RollingObstacle).ToArray();
 
+        /// <summary>The obstacle nearest ahead, which both the fox and the hunter face first.</summary>
+        public static Entity NextObstacle => Obstacles.OrderBy(o => o.Transform.Position.X).First();
+
+        /// <summary>Adds a bullet to the running scene, as the hunter's Shoot does; on the game thread.</summary>
+        internal static Bullet Fire(Vector2 at, Vector2 velocity)
+        {
+            var bullet = new Bullet { Velocity = velocity };
+            bullet.Transform.Position = at;
+            Scene.AddEntity(bullet);
+            return bullet;
+        }
+
         public void Open(SceneType type)
         {
             OnGame(() => StaticServices.SceneManager.SetScene(type, true));

@@ -62,12 +62,7 @@ namespace FoxOnTheRun.Tests
             Assert.True(game.Until(() => game.FoxState == PlayerComponent.State.PewPew));
             GameFixture.Xdo("keyup c");
             var bullet = game.OnGame(() =>
-            {
-                var b = new Bullet { Velocity = new Vector2(600, 0) };
-                b.Transform.Position = game.Player.Transform.Position + new Vector2(-60, 80);
-                Scene.AddEntity(b);
-                return b;
-            });
+                GameFixture.Fire(game.Player.Transform.Position + new Vector2(-60, 80), new Vector2(600, 0)));
             game.Frames(10);
             Assert.False(game.OnGame(() => Scene.GetAllEntities().Contains(bullet)));
             Assert.False(game.IsOver);
@@ -89,19 +84,12 @@ namespace FoxOnTheRun.Tests
             var bullets = game.OnGame(() =>
             {
                 var fox = game.Player.Transform.Position;
-                Bullet Fire(Vector2 at, Vector2 velocity)
-                {
-                    var b = new Bullet { Velocity = velocity };
-                    b.Transform.Position = at;
-                    Scene.AddEntity(b);
-                    return b;
-                }
                 return new[]
                 {
-                    Fire(new Vector2(fox.X + 400, 700), new Vector2(0, 300)),
-                    Fire(GameFixture.Obstacles[0].Transform.Position + new Vector2(80, 50), Vector2.Zero),
-                    Fire(new Vector2(Camera.Position.X - 100, 300), new Vector2(-100, 0)),
-                    Fire(new Vector2(fox.X + 400, 100), Vector2.Zero),
+                    GameFixture.Fire(new Vector2(fox.X + 400, 700), new Vector2(0, 300)),
+                    GameFixture.Fire(GameFixture.Obstacles[0].Transform.Position + new Vector2(80, 50), Vector2.Zero),
+                    GameFixture.Fire(new Vector2(Camera.Position.X - 100, 300), new Vector2(-100, 0)),
+                    GameFixture.Fire(new Vector2(fox.X + 400, 100), Vector2.Zero),
                 };
             });
             game.Frames(30);
@@ -114,8 +102,11 @@ namespace FoxOnTheRun.Tests
             game.Open(SceneType.MainScene);
             var hunter = game.Named("Hunter");
             var standY = game.OnGame(() => hunter.Transform.Position.Y);
-            game.OnGame(() => GameFixture.Obstacles.OrderBy(o => o.Transform.Position.X).First()
-                .Transform.Position += new Vector2(hunter.Transform.Position.X + 175 - GameFixture.Obstacles.Min(o => o.Transform.Position.X), 0));
+            game.OnGame(() =>
+            {
+                var next = GameFixture.NextObstacle;
+                next.Transform.Position = new Vector2(hunter.Transform.Position.X + 175, next.Transform.Position.Y);
+            });
             Assert.True(game.Until(() => hunter.FindComponent<HunterComponent>().CurrentState == HunterComponent.State.Jumping, 1));
             Assert.True(game.Until(() => hunter.Transform.Position.Y < standY - 50, 1));
 
@@ -123,7 +114,7 @@ namespace FoxOnTheRun.Tests
             game.Frames(60);
             game.OnGame(() =>
             {
-                var next = GameFixture.Obstacles.OrderBy(o => o.Transform.Position.X).First();
+                var next = GameFixture.NextObstacle;
                 Assert.IsType<RollingObstacle>(next);
                 next.Transform.Position = new Vector2(game.Player.Transform.Position.X + 450, next.Transform.Position.Y);
             });

@@ -17,10 +17,6 @@ namespace FoxOnTheRun.Tests
 
         public GameTests(GameFixture game) => this.game = game;
 
-        private Entity Player => game.Player;
-
-        private PlayerComponent.State FoxState => game.FoxState;
-
         private float X(Entity e) => game.OnGame(() => e.Transform.Position.X);
 
         private bool Shows(string text) => game.OnGame(() => game.WithText(text).Active);
@@ -51,7 +47,7 @@ namespace FoxOnTheRun.Tests
         {
             game.Open(SceneType.MainScene);
             Assert.True(game.OnGame(() => ((MainScene)GameFixture.Scene).instance.State == SoundState.Playing));
-            var player = Player;
+            var player = game.Player;
             var body = game.OnGame(() => player.FindComponent<RigidBodyComponent>());
             var firstSpeed = game.OnGame(() => body.Velocity.X);
             game.Frames(30);
@@ -69,19 +65,19 @@ namespace FoxOnTheRun.Tests
             });
 
             GameFixture.Xdo("keydown x");
-            Assert.True(game.Until(() => FoxState == PlayerComponent.State.Rolling));
+            Assert.True(game.Until(() => game.FoxState == PlayerComponent.State.Rolling));
             GameFixture.Xdo("keyup x");
-            Assert.True(game.Until(() => FoxState == PlayerComponent.State.Running));
+            Assert.True(game.Until(() => game.FoxState == PlayerComponent.State.Running));
 
             // The first shot waits 1.5 s into the run, so C is held until it comes.
             GameFixture.Xdo("keydown c");
-            Assert.True(game.Until(() => FoxState == PlayerComponent.State.PewPew));
+            Assert.True(game.Until(() => game.FoxState == PlayerComponent.State.PewPew));
             GameFixture.Xdo("keyup c");
-            Assert.True(game.Until(() => FoxState == PlayerComponent.State.Running));
+            Assert.True(game.Until(() => game.FoxState == PlayerComponent.State.Running));
 
             var groundY = game.OnGame(() => player.Transform.Position.Y);
             game.Key("space");
-            Assert.Equal(PlayerComponent.State.Jumping, FoxState);
+            Assert.Equal(PlayerComponent.State.Jumping, game.FoxState);
             Assert.True(game.Until(() => player.Transform.Position.Y < groundY - 100));
         }
 
@@ -92,7 +88,7 @@ namespace FoxOnTheRun.Tests
             Assert.True(game.Until(() => GameFixture.Scene.GetAllEntities().Any(e => e is Bullet)));
             game.OnGame(() =>
             {
-                var fox = Player.Transform.Position.X;
+                var fox = game.Player.Transform.Position.X;
                 Assert.All(GameFixture.Obstacles, o => Assert.True(o.Transform.Position.X < fox || o.Transform.Position.X > fox + 800));
                 // Aimed down at the fox's middle; a shot at a rolling tree flies level.
                 Assert.True(GameFixture.Scene.GetAllEntities().OfType<Bullet>().Single().Velocity.Y > 0);
@@ -109,14 +105,14 @@ namespace FoxOnTheRun.Tests
             game.OnGame(() =>
             {
                 // Six tenths past a whole score, so the score shown is rounded up.
-                var fox = Player.Transform;
+                var fox = game.Player.Transform;
                 fox.Position = new Vector2(MathF.Floor(fox.Position.X / 10) * 10 + 6, fox.Position.Y);
                 GameFixture.Obstacles.OfType<SimpleObstacle>().First().Transform.Position = fox.Position;
             });
             Assert.True(game.Until(() => game.IsOver));
             Assert.True(Shows("Menu"));
 
-            var player = Player;
+            var player = game.Player;
             var x = X(player);
             game.Frames(20);
             Assert.Equal(x, X(player));
@@ -134,7 +130,7 @@ namespace FoxOnTheRun.Tests
         {
             game.Open(SceneType.MainScene);
             game.Frames(10);
-            var player = Player;
+            var player = game.Player;
             var hunter = game.Named("Hunter");
 
             game.Key("Escape");
