@@ -26,7 +26,7 @@ namespace FoxOnTheRun
             }
 
             FrameCount = frames.Length;
-            CurrentTexture = frames[initialOffset];
+            Update(0f);
         }
 
         public Texture2D CurrentTexture { get; private set; }

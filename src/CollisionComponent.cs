@@ -88,16 +88,16 @@ namespace FoxOnTheRun
             scaleA = transformA.Scale + a.ScaleOffset;
             scaleB = transformB.Scale + b.ScaleOffset;
 
-            // Screen-space entities are moved by the camera offset; every test in this method uses
-            // this shared space.
+            // Screen-space entities are moved into world space by the camera offset; every test in
+            // this method uses this shared space.
             if (a.Owner.IgnoreCamera)
             {
-                posA -= Camera.Position;
+                posA += Camera.Position;
             }
 
             if (b.Owner.IgnoreCamera)
             {
-                posB -= Camera.Position;
+                posB += Camera.Position;
             }
 
             bool collision = true;

@@ -20,7 +20,7 @@ namespace FoxOnTheRun
             instance.Pitch = 1.0f;
             instance.IsLooped = true;
 
-            // Played until Unload stops it; every Init makes a new instance.
+            // Played until Unload stops and disposes it; every Init makes a new instance.
             instance.Play();
 
             Entity gameManager = new Entity
@@ -64,6 +64,7 @@ namespace FoxOnTheRun
             // Stops the music before the entities are unloaded, so it does not go on into the next
             // scene.
             instance.Stop();
+            instance.Dispose();
             base.Unload();
             ClearEntities();
         }

@@ -23,7 +23,7 @@ namespace FoxOnTheRun
             instance.Pitch = 1.0f;
             instance.IsLooped = true;
 
-            // Played until Unload stops it; every Init makes a new instance.
+            // Played until Unload stops and disposes it; every Init makes a new instance.
             instance.Play();
 
             Entity gameManager = new Entity
@@ -112,6 +112,7 @@ namespace FoxOnTheRun
         public override void Unload()
         {
             instance.Stop();
+            instance.Dispose();
             base.Unload();
             ClearEntities();
         }

@@ -110,10 +110,6 @@ namespace FoxOnTheRun
         float idealPlayerDistance;
         public override void Init()
         {
-            // Measured before the player is found, so it uses the placeholder entity, not the real
-            // player.
-            idealPlayerDistance = CenterDistanceToPlayer() + 300;
-
             // Only obstacles in the scene at Init are tracked; ones added later are never seen.
             foreach (Entity item in this.SceneManager.CurrentScene.GetAllEntities())
             {
@@ -131,6 +127,9 @@ namespace FoxOnTheRun
             {
                 throw new Exception("No player");
             }
+
+            // Measured once the player is found: the starting gap plus 300.
+            idealPlayerDistance = CenterDistanceToPlayer() + 300;
 
             runningAnimation = new AnimatedTexture(new[] {
                 Content.Load<Texture2D>("hunter_running_1"),
@@ -264,6 +263,11 @@ namespace FoxOnTheRun
                 if (closestObstaclePlayer != -1)
                 {
                     distToObjPlayer = obstacles[closestObstaclePlayer].Transform.Position.X - player.Transform.Position.X;
+                }
+                else
+                {
+                    // No obstacle ahead of the player: the road is clear as far as it goes.
+                    distToObjPlayer = Single.MaxValue;
                 }
             }
 

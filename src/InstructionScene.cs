@@ -20,7 +20,7 @@ namespace FoxOnTheRun
             instance.Pitch = 1.0f;
             instance.IsLooped = true;
 
-            // Played until Unload stops it; every Init makes a new instance.
+            // Played until Unload stops and disposes it; every Init makes a new instance.
             instance.Play();
 
             Entity gameManager = new Entity
@@ -62,6 +62,7 @@ namespace FoxOnTheRun
         {
             // Stops the music before unloading so it does not go on into the next scene.
             instance.Stop();
+            instance.Dispose();
             base.Unload();
             ClearEntities();
         }

@@ -147,6 +147,7 @@ namespace FoxOnTheRun
         public override void Unload()
         {
             instance.Stop();
+            instance.Dispose();
             base.Unload();
             ClearEntities();
         }

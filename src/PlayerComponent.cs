@@ -267,9 +267,10 @@ namespace FoxOnTheRun
                 }
             }
 
+            // A shot that ends in the air goes back to jumping; landing then switches to running.
             if (CurrentState == State.PewPew && timeSincePewPew > pewpewTime)
             {
-                SwitchState(State.Running);
+                SwitchState(grounded ? State.Running : State.Jumping);
             }
             
             if (direction.Length() > 1)

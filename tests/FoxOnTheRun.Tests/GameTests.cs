@@ -82,9 +82,14 @@ namespace FoxOnTheRun.Tests
         }
 
         [Fact]
-        public void TheHunterShootsTheFoxWhenNoObstacleIsNear()
+        public void TheHunterKeepsItsGapAndShootsTheFoxWhenNoObstacleIsNear()
         {
             game.Open(SceneType.MainScene);
+            var hunter = game.Named("Hunter");
+            float Centre(Entity e) => e.Transform.Position.X + e.Transform.Scale.X / 2;
+            // The gap between the centres settles 300 wider than it starts, 720.5 + 300, give or
+            // take the hunter's 10 and the step the fox runs before the hunter measures.
+            Assert.True(game.Until(() => Math.Abs(Centre(game.Player) - Centre(hunter) - 1020.5f) <= 15));
             Assert.True(game.Until(() => GameFixture.Scene.GetAllEntities().Any(e => e is Bullet)));
             game.OnGame(() =>
             {

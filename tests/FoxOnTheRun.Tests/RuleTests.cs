@@ -72,6 +72,14 @@ namespace FoxOnTheRun.Tests
         }
 
         [Fact]
+        public void AScreenSpaceBoxMeetsTheWorldWhereItIsDrawn()
+        {
+            Camera.Position = new Vector2(1000, 0);
+            try { Assert.NotNull(Collide(new Body(0, 0, 10, 10) { IgnoreCamera = true }, new Body(1005, 0, 10, 10))); }
+            finally { Camera.Position = Vector2.Zero; }
+        }
+
+        [Fact]
         public void RigidBodyAppliesForcesOnceForcesAlwaysAndImpulsesWhole()
         {
             var body = new Body(0, 0, 1, 1).Rigid;
