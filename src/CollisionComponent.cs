@@ -37,7 +37,7 @@ namespace FoxOnTheRun
             CollisionManager.UnregisterCollisionComponent(this);
         }
 
-        public void CollisionOccured(CollisionComponent other, Vector2 normal, float overlap)
+        public void CollisionOccurred(CollisionComponent other, Vector2 normal, float overlap)
         {
             OnCollision?.Invoke(other);
 
@@ -69,12 +69,12 @@ namespace FoxOnTheRun
             {
                 for (int j = i + 1; j < activeColliders.Count; j++)
                 {
-                    HandleCollsion(activeColliders[i], activeColliders[j]);
+                    HandleCollision(activeColliders[i], activeColliders[j]);
                 }
             }
         }
 
-        private static void HandleCollsion(CollisionComponent a, CollisionComponent b)
+        private static void HandleCollision(CollisionComponent a, CollisionComponent b)
         {
             var transformA = a.Owner.Transform;
             var transformB = b.Owner.Transform;
@@ -228,8 +228,8 @@ namespace FoxOnTheRun
 
             // Both sides are told, triggers included, with the same normal, which points from b
             // toward a.
-            a.CollisionOccured(b, normal, collisionDepth);
-            b.CollisionOccured(a, normal, collisionDepth);
+            a.CollisionOccurred(b, normal, collisionDepth);
+            b.CollisionOccurred(a, normal, collisionDepth);
         }
     }
 }
