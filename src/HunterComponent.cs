@@ -293,7 +293,7 @@ namespace FoxOnTheRun
                                && distToObjPlayer > playerVel * 1.2f;
 
             // Fires at most once per 2.5 s and only while running, so it cannot shoot in mid-air.
-            if (timeSinceShoot > 2.5f && CurrentState == State.Running)
+            if (timeSinceShoot > shootCooldown + shootDuration && CurrentState == State.Running)
             {
                 if (shootObstacle)
                 {
