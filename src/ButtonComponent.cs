@@ -19,8 +19,6 @@ namespace FoxOnTheRun
         {
             var transform = Owner.Transform;
 
-            //position, scale
-
             var mouse = Mouse.GetState();
 
             var mousePressed = mouse.LeftButton == ButtonState.Pressed;
@@ -36,7 +34,7 @@ namespace FoxOnTheRun
             isActive = true;
 
             // True only on the frame the press begins.
-            var button = mousePressed && !wasPressed;
+            var pressStarted = mousePressed && !wasPressed;
             wasPressed = mousePressed;
 
             var hitbox = new Rectangle(
@@ -57,7 +55,7 @@ namespace FoxOnTheRun
                 hovering = hitbox.Contains(mouse.X + Camera.Position.X, mouse.Y + Camera.Position.Y);
             }
 
-            if (button && hovering)
+            if (pressStarted && hovering)
             {
                 OnClick?.Invoke(this);
             }

@@ -403,9 +403,9 @@ namespace FoxOnTheRun
                 Color = Color.White,
                 TextureProvider = Content.Load<Texture2D>("Rechteck 50").ToSimpleTexture()
             });
-            var button1 = new ButtonComponent();
-            button1.OnClick += (button) => { Unpause(); };
-            continueButton.AddComponent(button1);
+            var continueButtonComponent = new ButtonComponent();
+            continueButtonComponent.OnClick += (button) => { Unpause(); };
+            continueButton.AddComponent(continueButtonComponent);
             continueButton.AddComponent(new TextComponent()
             {
                 Font = Content.Load<SpriteFont>("main_font"),
@@ -429,13 +429,13 @@ namespace FoxOnTheRun
                 Color = Color.Black,
                 Offset = new Vector2(90, 28)
             });
-            var  button2 = new ButtonComponent();
-            button2.OnClick += (button) =>
+            var  quitButtonComponent = new ButtonComponent();
+            quitButtonComponent.OnClick += (button) =>
             {
                 // The second argument is false here and on every SetScene call shown.
                 SceneManager.SetScene(SceneType.MenuScene, false);
             };
-            quitButton.AddComponent(button2);
+            quitButton.AddComponent(quitButtonComponent);
             
             
             

@@ -25,7 +25,7 @@ namespace FoxOnTheRun
             var credits = new Entity();
             var instruction = new Entity();
             var background = new Entity();
-            var HighScore = new Entity();
+            var highScore = new Entity();
             
             background.Transform.Position = new Vector2(0, 0);
             background.Transform.Scale = new Vector2(1606, 1000);
@@ -65,37 +65,37 @@ namespace FoxOnTheRun
                 TextureProvider = Content.Load<Texture2D>("Rechteck 50").ToSimpleTexture()
             });
             
-            HighScore.Transform.Position = new Vector2(625, 705);
-            HighScore.Transform.Scale = new Vector2(350, 110);
-            HighScore.AddComponent( new SpriteComponent()
+            highScore.Transform.Position = new Vector2(625, 705);
+            highScore.Transform.Scale = new Vector2(350, 110);
+            highScore.AddComponent( new SpriteComponent()
             {
                 Depth = 500,
                 Color = Color.White,
                 TextureProvider = Content.Load<Texture2D>("Rechteck 50").ToSimpleTexture()
             });
 
-            var button1 = new ButtonComponent();
-            button1.OnClick += (button) =>
+            var startGameButton = new ButtonComponent();
+            startGameButton.OnClick += (button) =>
             {
                     SceneManager.SetScene(SceneType.MainScene, false);
             };
-            var button2 = new ButtonComponent();
-            button2.OnClick += (button) =>
+            var creditsButton = new ButtonComponent();
+            creditsButton.OnClick += (button) =>
             {
                 SceneManager.SetScene(SceneType.CreditScene, false);
             };
-            var button3 = new ButtonComponent();
-            button3.OnClick += (button) =>
+            var instructionButton = new ButtonComponent();
+            instructionButton.OnClick += (button) =>
             {
                 SceneManager.SetScene(SceneType.InstructionScene, false);
             };
-            var button4 = new ButtonComponent();
-            button4.OnClick += (button) =>
+            var highScoreButton = new ButtonComponent();
+            highScoreButton.OnClick += (button) =>
             {
                 SceneManager.SetScene(SceneType.HighScore, false);
             };
             
-            startGame.AddComponent(button1);
+            startGame.AddComponent(startGameButton);
             startGame.AddComponent(new TextComponent()
             {
                 Font = Content.Load<SpriteFont>("main_font"),
@@ -104,7 +104,7 @@ namespace FoxOnTheRun
                 Offset = new Vector2(16,26)
             });
 
-            credits.AddComponent(button2);
+            credits.AddComponent(creditsButton);
             credits.AddComponent(new TextComponent()
             {
                 Font = Content.Load<SpriteFont>("main_font"),
@@ -113,7 +113,7 @@ namespace FoxOnTheRun
                 Offset = new Vector2(75, 28)
             });
             
-            instruction.AddComponent(button3);
+            instruction.AddComponent(instructionButton);
             instruction.AddComponent(new TextComponent()
             {
                 Font = Content.Load<SpriteFont>("main_font"),
@@ -122,8 +122,8 @@ namespace FoxOnTheRun
                 Offset = new Vector2(33, 29)
             });
             
-            HighScore.AddComponent(button4);
-            HighScore.AddComponent(new TextComponent()
+            highScore.AddComponent(highScoreButton);
+            highScore.AddComponent(new TextComponent()
             {
                 Font = Content.Load<SpriteFont>("main_font"),
                 Text = "Highscore",
@@ -137,7 +137,7 @@ namespace FoxOnTheRun
             AddEntity(startGame);
             AddEntity(credits);
             AddEntity(instruction);
-            AddEntity(HighScore);
+            AddEntity(highScore);
             
             base.Init();
         }
