@@ -90,9 +90,9 @@ namespace FoxOnTheRun
                         String score = (i+1).ToString() + ". " + scores[i].ToString();
                         // Centres in 50 columns: "1. 120" has length 6, so 22 spaces go left and
                         // padding right fills to 50.
-                        int placements = 50 - score.Length;
-                        placements /= 2;
-                        showScore += score.PadLeft(placements + score.Length).PadRight(50) + "\n";
+                        int paddingLeft = 50 - score.Length;
+                        paddingLeft /= 2;
+                        showScore += score.PadLeft(paddingLeft + score.Length).PadRight(50) + "\n";
                     }
 
                     scoreText.Text = showScore;

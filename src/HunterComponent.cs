@@ -280,17 +280,17 @@ namespace FoxOnTheRun
                 rigidBody.Impulses.Add(new Vector2(70, -350));
             }
 
-            // Roughly where the player will be 2.5 seconds from now; used to aim for obstacles
+            // Roughly how far the player runs in the next 2.5 seconds; used to aim for obstacles
             // coming up soon.
-            float playerVel = 2.5f * (player.FindComponent<RigidBodyComponent>().Velocity.X);
+            float playerTravel = 2.5f * (player.FindComponent<RigidBodyComponent>().Velocity.X);
             // Shoots a rolling obstacle that is near the player, or that the player will reach
             // soon.
             bool shootObstacle =   distToObjPlayer > 50
-                                && (distToObjPlayer < 500 || distToObjPlayer < playerVel) 
+                                && (distToObjPlayer < 500 || distToObjPlayer < playerTravel) 
                                 && ObstacleIsRolling(closestObstaclePlayer);
             // Shoots at the player only when the next obstacle is far off.
             bool shootPlayer =    distToObjPlayer > 800
-                               && distToObjPlayer > playerVel * 1.2f;
+                               && distToObjPlayer > playerTravel * 1.2f;
 
             // Fires at most once per 2.5 s and only while running, so it cannot shoot in mid-air.
             if (timeSinceShoot > shootCooldown + shootDuration && CurrentState == State.Running)
