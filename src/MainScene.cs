@@ -12,7 +12,8 @@ namespace FoxOnTheRun
     /// pool of obstacles, and drives pause and game over.
     /// </summary>
     class MainScene : Scene
-    {       private Entity player;
+    {
+        private Entity player;
         private Entity background1, background2;
         private Entity ground;
         private Entity[] obstacles;
@@ -432,7 +433,6 @@ namespace FoxOnTheRun
             var  quitButtonComponent = new ButtonComponent();
             quitButtonComponent.OnClick += (button) =>
             {
-                // The second argument is false here and on every SetScene call shown.
                 SceneManager.SetScene(SceneType.MenuScene, false);
             };
             quitButton.AddComponent(quitButtonComponent);
