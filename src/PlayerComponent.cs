@@ -193,10 +193,9 @@ namespace FoxOnTheRun
                 throw new Exception("No SpriteComponent");
 
             spriteComponent.TextureProvider = runningAnimation;
-            var textureSize = new Vector2(runningAnimation.CurrentTexture.Width, runningAnimation.CurrentTexture.Height);
             // Ratio between the entity's set size and the texture; every later state resize keeps
             // this ratio.
-            scalingFactor =  Owner.Transform.Scale / textureSize;
+            scalingFactor =  Owner.Transform.Scale / GetAnimationScale(runningAnimation);
             
             // Initial push to start running, plus a constant forward force so speed keeps rising.
             rigidBody.Impulses.Add(new Vector2(100,0));
